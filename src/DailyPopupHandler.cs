@@ -58,8 +58,6 @@ public class DailyPopupHandler : MonoBehaviour, IHandlerBase, IPopupWnd
 				this.dailyCells[i].GetComponent<BoxCollider>().enabled = false;
 			}
 
-			Wallet.Save();
-
 				//다음날 출석체크를 활성시켜야한다.
 			var nextFire = DateTime.Now.AddDays(1);
 			// The next allowed claim is stored as now plus one day in this fixed format; a reader
@@ -130,6 +128,7 @@ public class DailyPopupHandler : MonoBehaviour, IHandlerBase, IPopupWnd
 				Wallet.Gain("rainbow", cell.RewardCount, "daily");
 				break;
 			}
+			Wallet.Save();
 		}
 
 		System.Collections.IEnumerator		CoOpenCells(float startDelay, System.Action callback)

@@ -113,14 +113,14 @@ public class WorldSceneHandler : MonoBehaviour, IHandlerBase, IGameScene {
         {
             if (highestTheme.theme.Index + 1 < worldMapThemes.Length)
             {
-                UpdateWorldMapThemesWithNewIndex(highestTheme.theme.Index + 1);
+                StartCoroutine(CoUpdateWorld(highestTheme.theme.Index + 1));
             }
         }
         else if (cam_bot_y < lowestTheme.BgBounds.min.y)
         {
             if ((lowestTheme.theme.Index - 1) >= 0)
             {
-                UpdateWorldMapThemesWithNewIndex(lowestTheme.theme.Index - 1);
+                StartCoroutine(CoUpdateWorld(lowestTheme.theme.Index - 1));
             }
         }
     }

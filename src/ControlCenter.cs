@@ -1,0 +1,10 @@
+public static class ControlCenter
+{
+	public class Msg
+	{
+		public int					idx;
+		public string				item;
+		public string				amount;
+		public string				desc;
+	}
+}

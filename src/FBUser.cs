@@ -1,0 +1,4 @@
+public class FBUser
+{
+	public string				Name;
+}

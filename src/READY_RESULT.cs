@@ -1,0 +1,4 @@
+/// <summary>
+/// What the ready popup closes with.
+/// </summary>
+public enum READY_RESULT { PLAY, CLOSE }
