@@ -32,8 +32,9 @@ public static class BMPool
 		List<GameObject> list;
 		if(free.TryGetValue(name, out list) && list.Count > 0)
 		{
-			go = list[list.Count-1];
-			list.RemoveAt(list.Count-1);
+			// Oldest first: a theme rebuilt right after abandoning its items gets them back in order.
+			go = list[0];
+			list.RemoveAt(0);
 		}
 		else
 		{

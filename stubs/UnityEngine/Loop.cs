@@ -88,10 +88,9 @@ public static class Input
 
 public class YieldInstruction { }
 
-public sealed class WaitForSeconds : YieldInstruction
+public sealed class WaitForSeconds(float seconds) : YieldInstruction
 {
-    internal readonly float seconds;
-    public WaitForSeconds(float seconds) { this.seconds = seconds; }
+    internal readonly float seconds = seconds;
 }
 
 public sealed class Coroutine : YieldInstruction
@@ -103,11 +102,7 @@ public sealed class Coroutine : YieldInstruction
     double resumeAt;
     internal bool done;
 
-    internal Coroutine(MonoBehaviour owner, IEnumerator routine)
-    {
-        this.owner = owner;
-        stack.Push(routine);
-    }
+    internal Coroutine(MonoBehaviour owner, IEnumerator routine) { this.owner = owner; stack.Push(routine); }
 
     // Runs until the next yield that waits; nested IEnumerators run on the same stack.
     internal void Step()

@@ -46,11 +46,7 @@ public static class PlayerPrefs
     static Dictionary<string, object> values;
 
     // Not Unity API: where playerprefs.json lives. Setting it drops the values in memory and loads that folder's file.
-    public static string Folder
-    {
-        get => folder;
-        set { folder = value; values = null; Load(); }
-    }
+    public static string Folder { get => folder; set { folder = value; values = null; Load(); } }
 
     static string FilePath => Path.Combine(folder, "playerprefs.json");
 
