@@ -24,8 +24,6 @@ public class SpecialEffectJewel : BMRecycler
 {
     public float lifeTime = 0.5f;
 
-    public int ColorIndex { get; private set; }
-
     public void ShowEffectVertical(Vector3 pos, int colorIndex)
     {
         Show(pos, colorIndex, 0f);
@@ -38,7 +36,6 @@ public class SpecialEffectJewel : BMRecycler
 
     void Show(Vector3 pos, int colorIndex, float angle)
     {
-        ColorIndex = colorIndex;
         transform.position = pos;
         transform.eulerAngles = new Vector3(0f, 0f, angle);
         StartCoroutine(CoRecycle());
