@@ -207,6 +207,19 @@ public static class GameHost
         w.Play = ps.AddComponent<PlaySceneHandler>();
         w.Play.gm = w.GM = ps.AddComponent<GameManager>();
         w.GM.normalPiece = Add<PieceDefinition>("NormalPiece", ps.transform);
+        Missions(w.Play);
         return w;
+    }
+
+    // The mission widgets, laid off: the play scene switches on the one that the level calls for.
+    public static void Missions(PlaySceneHandler play)
+    {
+        ScoreMission score = play.scoreMission = Add<ScoreMission>("ScoreMission", play.transform);
+        score.textMesh = Text("Target", score.transform);
+        PenguinMission penguin = play.penguinMission = Add<PenguinMission>("PenguinMission", play.transform);
+        penguin.completeIcon = Add<tk2dSprite>("Complete", penguin.transform);
+        penguin.textMesh = Text("Count", penguin.transform);
+        score.gameObject.SetActive(false);
+        penguin.gameObject.SetActive(false);
     }
 }

@@ -3,7 +3,7 @@ using System.Globalization;
 using System.IO;
 using UnityEngine;
 
-// One short run: a saved game with three levels cleared, the world map entered with "MOVE", a
+// One short run: a saved game with four levels cleared, the world map entered with "MOVE", a
 // click on the current level, Play, and the board on that level.
 CultureInfo.DefaultThreadCurrentCulture = CultureInfo.CurrentCulture = CultureInfo.InvariantCulture;
 string folder = Path.Combine(Path.GetTempPath(), "example-" + Guid.NewGuid().ToString("N"));
@@ -11,17 +11,17 @@ PlayerPrefs.Folder = folder;
 EngineLoop.Reset();
 
 Data.Theme first = DataContainer<Data.Root>.Data.themes[0];
-for (int i = 0; i < 3; i++)
+for (int i = 0; i < 4; i++)
 {
     Data.Level.Record rec = first.levels[i].record;
     rec.Cleared = true;
-    rec.Grade = 3 - i;
+    rec.Grade = 3 - i % 3;
     rec.Score = first.levels[i].scoreToReach[rec.Grade - 1] + 250;
 }
 first.SaveContext();
 DataContainer<Data.Root>.Data = null; // the game starts and reads the saved game back
 Data.Root data = DataContainer<Data.Root>.Data;
-Console.WriteLine("1. Saved game: levels 1-3 cleared, grades 3/2/1, total stars " + data.TotalStarCount);
+Console.WriteLine("1. Saved game: levels 1-4 cleared, grades 3/2/1/3, total stars " + data.TotalStarCount);
 
 World world = GameHost.BuildWorld();
 Scene.ChangeTo("WorldScene", "MOVE");
@@ -52,8 +52,12 @@ int pieces = 0;
 for (int i = 0; i < GameManager.WIDTH * GameManager.HEIGHT; i++)
     if (gm[i].Piece != null)
         pieces++;
-Console.WriteLine(string.Format("5. Pressed Play: PlayScene active {0}, board on level {1}, state {2}, {3} boards with pieces",
-    world.Play.gameObject.activeSelf, gm.CurrentLevel.GlobalIndex, gm.State, pieces));
+ScoreMission score = world.Play.scoreMission;
+PenguinMission penguin = world.Play.penguinMission;
+string mission = score.gameObject.activeSelf ? "score " + score.textMesh.text
+    : penguin.gameObject.activeSelf ? "penguins " + penguin.textMesh.text : "none";
+Console.WriteLine(string.Format("5. Pressed Play: PlayScene active {0}, board on level {1}, state {2}, {3} boards with pieces, mission: {4}",
+    world.Play.gameObject.activeSelf, gm.CurrentLevel.GlobalIndex, gm.State, pieces, mission));
 
 EngineLoop.Reset();
 Directory.Delete(folder, true);

@@ -10,6 +10,7 @@ using static SJ_COMBINE_TYPE;
 public class BoardTests : GameTest
 {
 	GameManager gm;
+	PlaySceneHandler scene;
 	VerticalPiece vp;
 	SpiralSnowPiece snow;
 
@@ -21,7 +22,8 @@ public class BoardTests : GameTest
 	{
 		Data.Level lv = Root.themes[0].levels[level];
 		set?.Invoke(lv);
-		PlaySceneHandler h = Off<PlaySceneHandler>("PlayScene");
+		PlaySceneHandler h = scene = Off<PlaySceneHandler>("PlayScene");
+		Missions(h);
 		gm = h.gm = h.gameObject.AddComponent<GameManager>();
 		gm.normalPiece = Add<PieceDefinition>("Normal", h.transform);
 		vp = Add<VerticalPiece>("Vertical", h.transform);
@@ -212,30 +214,30 @@ public class BoardTests : GameTest
 	[Fact]
 	public void PenguinMissionShowsTheRemainingPenguins()
 	{
-		Play(4);
-		PenguinMission m = Off<PenguinMission>("Mission");
-		m.completeIcon = Add<tk2dSprite>("Complete", m.transform);
-		tk2dTextMesh text = m.textMesh = Text("Count", m.transform);
-		m.gameObject.SetActive(true);
+		Play(0);
+		PenguinMission m = scene.penguinMission;
+		Assert.True(scene.scoreMission.gameObject.activeSelf && !m.gameObject.activeSelf);
+		Scene.ChangeTo("PlayScene", Root.themes[0].levels[4]);
+		tk2dTextMesh text = m.textMesh;
 		Transform t = text.transform, done = m.completeIcon.transform;
-		Assert.True(text.text == "3" && !done.gameObject.activeSelf);
+		Assert.True(text.text == "3" && !done.gameObject.activeSelf && !scene.scoreMission.gameObject.activeSelf);
 		JMFRelay.FireOnChangeRemainPenguinForDisplay(2);
 		Run(0.2f); Assert.True(text.text == "2" && t.localScale.x > 1.4f);
 		Run(0.3f); Assert.True(t.localScale == Vector3.one);
 		JMFRelay.FireOnChangeRemainPenguinForDisplay(0);
 		Run(0.2f); Assert.True(done.gameObject.activeSelf && !t.gameObject.activeSelf && done.localScale.x > 1.4f);
-		m.gameObject.SetActive(false);
-		JMFRelay.FireOnChangeRemainPenguinForDisplay(1); Assert.Equal("0", text.text);
+		Scene.ChangeTo("PlayScene", Root.themes[0].levels[0]);
+		JMFRelay.FireOnChangeRemainPenguinForDisplay(1);
+		Assert.True(!m.gameObject.activeSelf && text.text != "1" && Errors.Count == 0);
 	}
 
 	[Fact]
 	public void ScoreMissionShowsTheFirstTarget()
 	{
 		Play(0, l => l.scoreToReach[0] = 12500);
-		ScoreMission m = Off<ScoreMission>("Score");
-		m.textMesh = Text("Text", m.transform);
-		m.gameObject.SetActive(true);
-		Assert.Equal("12,500", m.textMesh.text);
+		Assert.Equal("12,500", scene.scoreMission.textMesh.text);
+		Scene.ChangeTo("PlayScene", Root.themes[1].levels[0]);
+		Assert.True(scene.scoreMission.textMesh.text == "5,000" && Errors.Count == 0);
 	}
 
 	[Fact]
