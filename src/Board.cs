@@ -14,11 +14,6 @@ public struct Point
         X = x;
         Y = y;
     }
-
-    public override string ToString()
-    {
-        return "(" + X + ", " + Y + ")";
-    }
 }
 
 public class GamePiece

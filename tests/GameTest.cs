@@ -29,7 +29,7 @@ public abstract class GameTest : IDisposable
     void OnLog(string text, string stack, LogType type)
     {
         Logs.Add(text);
-        if (type != LogType.Log && type != LogType.Warning)
+        if (type != LogType.Log)
             Errors.Add(text);
     }
 

@@ -11,7 +11,7 @@ using static GameHost;
 // Popups built as the engine loads them, opened with Scene.ShowPopup and clicked through.
 public class PopupTests : GameTest
 {
-	const string Help = "Application.OpenURL https://help.example.com/jewelmatchking";
+	const string Help = "Application.OpenURL https://help.example.com/";
 	static readonly object Opened = new object();
 	object result = Opened;
 
@@ -298,6 +298,8 @@ public class PopupTests : GameTest
 	[Fact]
 	public void Monthly_UnpaidBuyStaysOpenUnlocked()
 	{
+		PriveLio.Store.UncleBill.PayNext();
+		Restart(); // a restart drops PayNext
 		var go = Monthly();
 		Click(go, "OnClickBuy");
 		Run(0.04f);

@@ -118,9 +118,7 @@ namespace Holoville.HOTween
             from.Clear();
             for (int i = 0; i < members.Count; i++)
             {
-                object v = members[i] is PropertyInfo p ? p.GetValue(target) : ((FieldInfo)members[i]).GetValue(target);
-                from.Add(v);
-                if (v is float) to[i] = Convert.ToSingle(to[i]);
+                from.Add(members[i] is PropertyInfo p ? p.GetValue(target) : ((FieldInfo)members[i]).GetValue(target));
             }
         }
 
@@ -137,8 +135,7 @@ namespace Holoville.HOTween
             {
                 object a = from[i], b = to[i], v;
                 if (a is Vector3 va) v = Vector3.Lerp(va, (Vector3)b, f);
-                else if (a is Color ca) v = Color.Lerp(ca, (Color)b, f);
-                else v = Mathf.Lerp((float)a, (float)b, f);
+                else v = Color.Lerp((Color)a, (Color)b, f);
                 if (members[i] is PropertyInfo p) p.SetValue(target, v); else ((FieldInfo)members[i]).SetValue(target, v);
             }
         }

@@ -34,9 +34,9 @@ namespace PriveLio.Store
             JsonSerializer.Deserialize<UncleBill>(Resources.Load<TextAsset>("Shop").text, new JsonSerializerOptions { IncludeFields = true });
 
         static bool payNext;
-        static int restarts; // a restart loses the purchases still waiting for an answer
+        static int restarts; // a restart loses the purchases still waiting for an answer, and PayNext
 
-        static UncleBill() { EngineLoop.Resetting += () => restarts++; }
+        static UncleBill() { EngineLoop.Resetting += () => { restarts++; payNext = false; }; }
 
         // Test-only: the next answer of AskForBuy is paid (true).
         public static void PayNext() { payNext = true; }

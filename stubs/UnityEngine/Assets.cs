@@ -30,12 +30,9 @@ public static class Resources
     public static T Load<T>(string path) where T : Object
     {
         if (supplied.TryGetValue(path, out Object o)) return o as T;
-        if (typeof(T).IsAssignableFrom(typeof(TextAsset)))
-            foreach (string ext in new[] { ".json", ".txt", ".bytes" })
-            {
-                string file = Path.Combine(AppContext.BaseDirectory, "Resources", path + ext);
-                if (File.Exists(file)) return new TextAsset { name = Path.GetFileName(path), text = File.ReadAllText(file) } as T;
-            }
+        string file = Path.Combine(AppContext.BaseDirectory, "Resources", path + ".json");
+        if (typeof(T).IsAssignableFrom(typeof(TextAsset)) && File.Exists(file))
+            return new TextAsset { name = Path.GetFileName(path), text = File.ReadAllText(file) } as T;
         // Missing art and sound: a blank placeholder.
         if (typeof(T) == typeof(AudioClip)) return new AudioClip { name = path } as T;
         if (typeof(T) == typeof(Sprite)) return new Sprite { name = path } as T;

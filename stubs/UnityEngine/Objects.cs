@@ -23,21 +23,14 @@ public class Object
         return an || bn ? an && bn : ReferenceEquals(a, b);
     }
     public static bool operator !=(Object a, Object b) => !(a == b);
-    public static implicit operator bool(Object o) => !(o is null) && !o.destroyed;
 
     public static T Instantiate<T>(T original) where T : Object => (T)Instantiate((Object)original);
 
     public static Object Instantiate(Object original)
     {
-        if (original is GameObject || original is Component)
-        {
-            var map = new Dictionary<Object, Object>();
-            Clone(original as GameObject ?? ((Component)original).gameObject, map);
-            return map[original];
-        }
-        Object o = (Object)original.MemberwiseClone();
-        o.id = ++lastId;
-        return o;
+        var map = new Dictionary<Object, Object>();
+        Clone(original as GameObject ?? ((Component)original).gameObject, map);
+        return map[original];
     }
 
     static void Clone(GameObject src, Dictionary<Object, Object> map)
@@ -86,12 +79,6 @@ public class Object
         {
             Array n = Array.CreateInstance(a.GetType().GetElementType(), a.Length);
             for (int i = 0; i < a.Length; i++) n.SetValue(Remap(a.GetValue(i), map), i);
-            return n;
-        }
-        if (v is IList l && v.GetType().IsGenericType && v.GetType().GetGenericTypeDefinition() == typeof(List<>))
-        {
-            var n = (IList)Activator.CreateInstance(v.GetType());
-            foreach (object x in l) n.Add(Remap(x, map));
             return n;
         }
         return v;

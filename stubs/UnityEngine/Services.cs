@@ -6,12 +6,11 @@ using System.Text.Json;
 
 namespace UnityEngine;
 
-public enum LogType { Error, Assert, Warning, Log, Exception }
+public enum LogType { Error, Log, Exception }
 
 public static class Debug
 {
     public static void Log(object message) => Write(message, "", LogType.Log);
-    public static void LogWarning(object message) => Write(message, Environment.StackTrace, LogType.Warning);
     public static void LogError(object message) => Write(message, Environment.StackTrace, LogType.Error);
 
     internal static void Write(object message, string stackTrace, LogType type)
