@@ -67,17 +67,26 @@ public static class Scene
 		return go;
 	}
 
-	public static void			ShowPopup(string name, object param = null, Action<object> onClose = null)
+	// Finds the object, switches it on and lets its handler read its data.
+	static GameObject			Show(string name)
 	{
-		Check();
 		GameObject go = Find(name);
 		if(go == null)
-			return;
+			return null;
 
 		go.SetActive(true);
 		IHandlerBase handler = go.GetComponent<IHandlerBase>();
 		if(handler != null)
 			handler.DoDataExchange();
+		return go;
+	}
+
+	public static void			ShowPopup(string name, object param = null, Action<object> onClose = null)
+	{
+		Check();
+		GameObject go = Show(name);
+		if(go == null)
+			return;
 
 		popups.Add(new Popup { go = go, onClose = onClose });
 		openingFrame = Time.frameCount;
@@ -144,14 +153,10 @@ public static class Scene
 			current.SetActive(false);
 		}
 
-		current = Find(name);
+		current = Show(name);
 		if(current == null)
 			return;
 
-		current.SetActive(true);
-		IHandlerBase handler = current.GetComponent<IHandlerBase>();
-		if(handler != null)
-			handler.DoDataExchange();
 		IGameScene scene = current.GetComponent<IGameScene>();
 		if(scene != null)
 			scene.OnEnterScene(param);
