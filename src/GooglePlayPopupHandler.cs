@@ -270,19 +270,21 @@ public class GooglePlayPopupHandler : MonoBehaviour, IHandlerBase, IPopupWnd {
 					DataContainer<Data.Root>.Data.gameData.record.startBundleViewDate = reader.ReadInt32();
 					DataContainer<Data.Root>.Data.gameData.SaveContext();
 
-					// Theme and level counts come from the save; indexes assume the local arrays
-					// are at least that long.
+					// Theme and level counts come from the save. Levels past a local theme's array,
+					// as in a save from another version, are read and dropped; themes past the
+					// local array are left unread.
 					int themeNum = reader.ReadInt32();
-					for (int i = 0; i < themeNum; i++) {
+					for (int i = 0; i < themeNum && i < DataContainer<Data.Root>.Data.themes.Length; i++) {
 						Data.Theme theme = DataContainer<Data.Root>.Data.themes[i];
 						DataContainer<Data.Root>.Data.themes[i].record.GainedReward = reader.ReadBoolean();
 						DataContainer<Data.Root>.Data.themes[i].record.IsOpened = reader.ReadBoolean();
 						int levelNum = reader.ReadInt32();
 						for (int j = 0; j < levelNum; j++) {
-	                        theme.levels[j].record.Grade = reader.ReadInt32();
-	                        theme.levels[j].record.Score = reader.ReadInt32();
-							theme.levels[j].record.Cleared = reader.ReadBoolean();
-							theme.levels[j].record.StraightFailCount = reader.ReadInt32();
+							Data.Level.Record record = j < theme.levels.Length ? theme.levels[j].record : new Data.Level.Record();
+	                        record.Grade = reader.ReadInt32();
+	                        record.Score = reader.ReadInt32();
+							record.Cleared = reader.ReadBoolean();
+							record.StraightFailCount = reader.ReadInt32();
 						}
 						// Each theme is stored as soon as its levels are read.
 						theme.SaveContext();

@@ -122,8 +122,9 @@ public class PlayReadyPopupHandler : MonoBehaviour, IHandlerBase, IPopupWnd {
 	void ArrangeMission(Data.Level level) {
 		Debugger.Assert(level != null, "PlayReadyPopupHandler.ArrangeMission : Level is null.");
 		int count = 0;
-        // Default icon scale; shaded and special jewel goals override it.
-        missionIcons[count].gameObject.transform.localScale = Vector3.one * 0.7f;
+        // Default icon scale for every slot; shaded and special jewel goals override it.
+        for (int i = 0; i < missionIcons.Length; i++)
+            missionIcons[i].gameObject.transform.localScale = Vector3.one * 0.7f;
 		if (level.isTimerGame) {
         } else if (level.isClearShadedGame) {
             missionIcons[count].gameObject.transform.localScale = Vector3.one * 0.6f;

@@ -170,6 +170,7 @@ public class WorldSceneHandler : MonoBehaviour, IHandlerBase, IGameScene {
                 loadedWorldMapThemes[i].AbandonLevelItems();
                 loadedWorldMapThemes[i].gameObject.SetActive(false);
                 loadedWorldMapThemes.Remove(loadedWorldMapThemes[i]);
+                i--;
             }
         }
 
@@ -242,6 +243,7 @@ public class WorldSceneHandler : MonoBehaviour, IHandlerBase, IGameScene {
             else // 언락된 레벨이 조각의 첫 번째 레벨일때 한단계 낮은 조각으로 옮김 issue #255
             {
                 DataContainer<Data.Root>.Data.currentTheme = DataContainer<Data.Root>.Data.themes[DataContainer<Data.Root>.Data.currentTheme.Index - 1];
+                UpdateWorldMapThemesWithNewIndex(DataContainer<Data.Root>.Data.currentTheme.Index);
                 currentLevel = DataContainer<Data.Root>.Data.currentTheme.levels[DataContainer<Data.Root>.Data.currentTheme.LevelCount - 1];
             }
 
@@ -264,6 +266,8 @@ public class WorldSceneHandler : MonoBehaviour, IHandlerBase, IGameScene {
             {
 				int nextLevelCount = DataContainer<Data.Root>.Data.themes[DataContainer<Data.Root>.Data.currentTheme.Index - 1].levels.Length - 1;
                 fromTheme = DataContainer<Data.Root>.Data.themes[DataContainer<Data.Root>.Data.currentTheme.Index - 1];
+                // The walk starts on the previous theme's items, so that theme is built too.
+                UpdateWorldMapThemesWithNewIndex(fromTheme.Index);
                 toTheme = DataContainer<Data.Root>.Data.currentTheme;
                 fromLevel = DataContainer<Data.Root>.Data.themes[DataContainer<Data.Root>.Data.currentTheme.Index - 1].levels[nextLevelCount];
                 toLevel = currentLevel;

@@ -360,6 +360,14 @@ public class PopupTests : GameTest
 		Assert.NotEqual(saved, Fill(2));
 		Click(go, "OnClickLoad");
 		Assert.Equal(saved, Dump());
+		// A save made with one more level and one more theme: what this game has is restored.
+		var (themes, levels) = (Root.themes, Root.themes[0].levels);
+		(Root.themes, themes[0].levels) = (themes.Append(themes[1]).ToArray(), levels.Append(new Data.Level()).ToArray());
+		Click(go, "OnClickSave");
+		(Root.themes, themes[0].levels) = (themes, levels);
+		Fill(3);
+		Click(go, "OnClickLoad");
+		Assert.Equal(saved, Dump());
 		Assert.False(Scene.IsLocked);
 		Assert.Empty(Errors);
 		Restart();

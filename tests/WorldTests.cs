@@ -1,6 +1,9 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
+using System.Text.Json;
+using System.Text.Json.Nodes;
 using PriveLio;
 using UnityEngine;
 using Xunit;
@@ -326,5 +329,50 @@ public class WorldTests : GameTest
         Run(0.1f);
         Assert.Equal(new[] { -1, 10, 10 }, Built());
         Assert.Empty(w.Themes[0].levelItems);
+    }
+
+    [Fact]
+    public void EnteringOnTheNextThemesFirstLevelBuildsThePreviousThemeForTheWalk()
+    {
+        Clear(0, 10);
+        Root.themes[1].record.IsOpened = E(0, 1).record.GainedReward = true;
+        Enter("MOVE");
+        Assert.Equal(new[] { 10, 10, -1 }, Built());
+        At(Item(0, 9).transform.position + Dip, Me);
+        Run(3f);
+        At(Item(1, 0).transform.position + Dip, Me);
+        Assert.Empty(Errors);
+    }
+
+    // Five themes: the shipped three and copies of the first two.
+    [Fact]
+    public void ScrollingToANewNeighbourDropsEveryFarTheme()
+    {
+        JsonNode json = JsonNode.Parse(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "Resources", "Data", "Root.json")));
+        JsonArray themes = json["themes"].AsArray();
+        themes.Add(themes[0].DeepClone());
+        themes.Add(themes[1].DeepClone());
+        DataContainer<Data.Root>.Data = json.Deserialize<Data.Root>(new JsonSerializerOptions { IncludeFields = true });
+        Clear(0, 10);
+        Clear(1, 10);
+        Clear(2, 9);
+        Root.themes[1].record.IsOpened = Root.themes[2].record.IsOpened = E(2, 1).record.GainedReward = true;
+        w = GameHost.BuildWorld();
+        Scene.ChangeTo("WorldScene", "NONE");
+        w.Scroll.Value = 0.1f; // down to theme 0
+        Run(0.5f);
+        Assert.Equal(new[] { 10, 10, -1, -1, -1 }, Built());
+
+        Scene.ChangeTo("PlayScene", L(2, 9));
+        Clear(2, 10);
+        Root.themes[3].record.IsOpened = true;
+        Scene.ChangeTo("WorldScene", "MOVE");
+        Assert.Equal(new[] { -1, 10, 10, 10, -1 }, Built());
+        Run(3f);
+        At(Item(3, 0).transform.position + Dip, Me);
+        w.Scroll.Value = 0.8f; // up to theme 4
+        Run(0.5f);
+        Assert.Equal(new[] { -1, -1, -1, 10, 10 }, Built());
+        Assert.Empty(Errors);
     }
 }
