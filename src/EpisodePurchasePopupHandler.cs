@@ -75,10 +75,10 @@ public class EpisodePurchasePopupHandler : MonoBehaviour, IHandlerBase, IPopupWn
 			BMSoundHelper.Play("button_click");
 
 			// 하드코딩.
-			ShopItem item2 = Context.UncleBill.GetShopItemByID("key01");
+			ShopItem shopItem = Context.UncleBill.GetShopItemByID("key01");
 
 			Scene.Lock("Loading...");
-			Store.UncleBill.AskForBuy(item2.GetPriceID(), item2.consumable, (success)=>{
+			Store.UncleBill.AskForBuy(shopItem.GetPriceID(), shopItem.consumable, (success)=>{
 				Scene.Unlock();
 				if(success)
 				{

@@ -264,12 +264,12 @@ public class WorldSceneHandler : MonoBehaviour, IHandlerBase, IGameScene {
 			// different splines.
 			if (DataContainer<Data.Root>.Data.currentTheme.Index > 0 && currentLevel.Index == 0)//issue #255
             {
-				int nextLevelCount = DataContainer<Data.Root>.Data.themes[DataContainer<Data.Root>.Data.currentTheme.Index - 1].levels.Length - 1;
+				int lastLevelIndex = DataContainer<Data.Root>.Data.themes[DataContainer<Data.Root>.Data.currentTheme.Index - 1].levels.Length - 1;
                 fromTheme = DataContainer<Data.Root>.Data.themes[DataContainer<Data.Root>.Data.currentTheme.Index - 1];
                 // The walk starts on the previous theme's items, so that theme is built too.
                 UpdateWorldMapThemesWithNewIndex(fromTheme.Index);
                 toTheme = DataContainer<Data.Root>.Data.currentTheme;
-                fromLevel = DataContainer<Data.Root>.Data.themes[DataContainer<Data.Root>.Data.currentTheme.Index - 1].levels[nextLevelCount];
+                fromLevel = DataContainer<Data.Root>.Data.themes[DataContainer<Data.Root>.Data.currentTheme.Index - 1].levels[lastLevelIndex];
                 toLevel = currentLevel;
                 finalLevel = false;
             }
@@ -311,8 +311,8 @@ public class WorldSceneHandler : MonoBehaviour, IHandlerBase, IGameScene {
         }
         else
         {
-            float xpos = Mathf.Abs(ME.transform.localPosition.y - 7.0f);
-            scroll.Value = xpos / (scroll.ContentLength - scroll.VisibleAreaLength);
+            float ypos = Mathf.Abs(ME.transform.localPosition.y - 7.0f);
+            scroll.Value = ypos / (scroll.ContentLength - scroll.VisibleAreaLength);
         }        
     }                       
 
@@ -338,7 +338,6 @@ public class WorldSceneHandler : MonoBehaviour, IHandlerBase, IGameScene {
     private IEnumerator CoRewardJewelBox()
     {
         Data.Episode episode = DataContainer<Data.Root>.Data.GetEpisode(DataContainer<Data.Root>.Data.currentTheme, currentLevel);
-        int lvIdx = episode.levels.Count - 1;
         // Pays out once only: the reward is not yet gained, the level is cleared and rewardCoin >
         // 0. isMove blocks level clicks until the popup closes.
         if (!episode.record.GainedReward && currentLevel.record.Cleared && episode.rewardCoin > 0) // issue #243
