@@ -40,19 +40,19 @@ public class MonthlyPackagePopupHandler : MonoBehaviour, IHandlerBase, IPopupWnd
 	/// rewards, stops ads and hides the banner.
 	/// </summary>
 	void OnClickBuy(tk2dUIItem item) {
-		var item1 = PriveLio.Context.UncleBill.GetShopItemByID("monthlypackage");
+		var shopItem = PriveLio.Context.UncleBill.GetShopItemByID("monthlypackage");
         Scene.Lock("Loading...");
-        PriveLio.Store.UncleBill.AskForBuy(item1.GetPriceID(), item1.consumable, delegate (bool success)
+        PriveLio.Store.UncleBill.AskForBuy(shopItem.GetPriceID(), shopItem.consumable, delegate (bool success)
         {
             Scene.Unlock();
             // On failure the lock is released and the popup stays open for another try.
             if (success)
             {
                 var record = DataContainer<Data.Root>.Data.gameData.record;
-                record.packageBuyToMonth = int.Parse(System.DateTime.Now.Month.ToString());
+                record.packageBuyToMonth = System.DateTime.Now.Month;
                 DataContainer<Data.Root>.Data.gameData.SaveContext();
 
-                foreach (var reward in item1.rewards)
+                foreach (var reward in shopItem.rewards)
                 {
                     PriveLio.Wallet.Gain(reward.itemId, reward.count);
                 }
