@@ -19,7 +19,7 @@ public class EpisodeClearPopupHandler : MonoBehaviour, IHandlerBase, IPopupWnd
 	#region Callback
 		public void					OnEnterPopup(object param)
 		{
-			PriveLio.Diagnostics.Debugger.Assert(((Data.Episode)param) != null, "EpisodeClearPopupHandler.OnEnterPopup : Param is wrong.");
+			PriveLio.Diagnostics.Debugger.Assert(param is Data.Episode, "EpisodeClearPopupHandler.OnEnterPopup : Param is wrong.");
 
 			Data.Episode episode = (Data.Episode)param;
 			// The reward is granted on every entry, and GainedReward is recorded with it, so

@@ -185,7 +185,7 @@ public class PlayReadyPopupHandler : MonoBehaviour, IHandlerBase, IPopupWnd {
 			if (count > 0)
 				missions[i].transform.localPosition = new Vector3(TARGET_POS[count - 1, i], 0, 0);
             if (i < count) {
-                missionIcons[i].scale = level.isSpecialJewelGame ? Vector3.one * 0.8f : Vector3.one * 1;
+                missionIcons[i].scale = level.isSpecialJewelGame ? Vector3.one * 0.8f : Vector3.one;
             }
 		}
 	}

@@ -25,8 +25,7 @@ public class WordEffect : BMRecycler
 
     public void ShowWord(WORD_TYPE wordType)
     {
-		Vector3 start = Vector3.zero;
-		transform.localPosition = start;
+		transform.localPosition = Vector3.zero;
 
         image.color = new Color(1f,1f,1f,0f);
 		Color end = new Color(1f,1f,1f,0f);
