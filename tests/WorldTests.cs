@@ -8,7 +8,7 @@ using PriveLio;
 using UnityEngine;
 using Xunit;
 
-// Issue 3: the world map, its walk, its level clicks and the popups it opens.
+// The world map, its walk, its level clicks and the popups it opens.
 public class WorldTests : GameTest
 {
     static readonly Vector3 Dip = new Vector3(0, -0.2f, 0); // where the walk leaves the character
